@@ -1,0 +1,28 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Sollano.Framework.Profiling
+{
+    public class ProfilingLogger
+    {
+        private ProfilingData data;
+
+        public ProfilingLogger()
+        {
+
+        }
+
+        /// <summary>
+        /// Compiled out unless PROFILE is defined. An existing file is overwritten.
+        /// </summary>
+        [Conditional("PROFILE")]
+        public void Write(string fileName)
+        {
+            StreamWriter sw = new StreamWriter(fileName);
+            String str = data.CreateString(false);
+            sw.Write(str);
+            sw.Close();
+        }
+    }
+}
