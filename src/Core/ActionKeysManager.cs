@@ -126,9 +126,9 @@ namespace Sollano.Framework.Core
 
         public static List<ActionKey> GetActionKeys(string actionGroup)
         {
-            // Unlike GetKeyAction, the group name is not lower-cased here, and an unknown group
+            // Group names are stored lower-cased, as GetKeyAction looks them up; an unknown group
             // throws KeyNotFoundException.
-            return Keys[actionGroup];
+            return Keys[actionGroup.ToLower(new CultureInfo("en-us", false))];
         }
 
         public static bool ContainsKey(string c)

@@ -408,6 +408,36 @@ namespace Sollano.Framework.Core
         }
 
         /// <summary>
+        /// Writes each value as the text of a child element named valueElementName, in place of
+        /// the children of that name already under the XPath.
+        /// </summary>
+        /// <param name="xPath">the XPath to the setting, created when missing</param>
+        /// <param name="valueElementName">the name of the element holding each value</param>
+        /// <param name="values">The values to store</param>
+        public void WriteValueArray<T>(string xPath, string valueElementName, T[] values)
+            where T : IConvertible
+        {
+            lock (this)
+            {
+                XmlNode parentNode = FindSetting(xPath, true);
+                XmlNodeList oldNodes = parentNode.SelectNodes(valueElementName);
+                for (int i = oldNodes.Count - 1; i >= 0; i--)
+                {
+                    parentNode.RemoveChild(oldNodes[i]);
+                }
+                foreach (T value in values)
+                {
+                    parentNode.AppendChild(_xmlDataStore.CreateElement(valueElementName)).InnerText = value.ToString(CultureInfo.InvariantCulture);
+                }
+
+                if (_saveAutomatically)
+                {
+                    Save();
+                }
+            }
+        }
+
+        /// <summary>
         /// Reads a Class that is a well-formed XML serializable object
         /// </summary>
         /// <typeparam name="T">The Class to Write</typeparam>

@@ -30,10 +30,10 @@ namespace Sollano.Framework.Core.Reflection
         /// </summary>
         /// <param name="parameters">The list of params to pass to the method</param>
         /// <returns>The return value</returns>
-        public TypeObject Invoke(params object[] parameters)
+        public TypeReturn Invoke(params object[] parameters)
         {
             // Every call runs against the object captured at construction.
-            return (TypeObject)_delegate(_object, parameters);
+            return (TypeReturn)_delegate(_object, parameters);
         }
     }
 }
