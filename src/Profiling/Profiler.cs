@@ -23,11 +23,12 @@ namespace Sollano.Framework.Profiling
             {
                 _name = name;
                 _profiler = profiler;
+                _profiler.Begin(name);
             }
 
             void IDisposable.Dispose()
             {
-
+                _profiler.End(_name);
             }
         }
         #endregion
@@ -44,9 +45,26 @@ namespace Sollano.Framework.Profiling
         /// </summary>
         ProfilingSample _current = new ProfilingSample("Root");
 
+        /// <summary>
+        /// The root of the tree of samples.
+        /// </summary>
+        internal ProfilingSample Root
+        {
+            get
+            {
+                ProfilingSample root = _current;
+                while (root.Parent != null)
+                    root = root.Parent;
+                return root;
+            }
+        }
+
+        /// <summary>
+        /// Begins the named sample; disposing the result ends it.
+        /// </summary>
         public IDisposable Sample(string name)
         {
-            return null;
+            return new UsingBlock(this, name);
         }
 
         /// <summary>
@@ -83,7 +101,7 @@ namespace Sollano.Framework.Profiling
             if (frame.GetFileName() == null)
                 return;
             String name = new FileInfo(frame.GetFileName()).Name;
-
+            Begin(name);
         }
 
 
@@ -91,6 +109,7 @@ namespace Sollano.Framework.Profiling
         [Conditional("PROFILE")]
         public void End()
         {
+            End(null);
         }
 
 

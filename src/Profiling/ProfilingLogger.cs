@@ -10,7 +10,7 @@ namespace Sollano.Framework.Profiling
 
         public ProfilingLogger()
         {
-
+            data = new ProfilingData(Profiler.Instance.Root);
         }
 
         /// <summary>
