@@ -431,15 +431,16 @@ namespace Sollano.Framework.Core
 				commandBuilder.Append(column.ColumnName);
 				commandBuilder.Append("=");
                 commandBuilder.Append("?");
-				commandBuilder.Append(",");
+				commandBuilder.Append(" AND ");
 
 				DbParameter p = cmd.CreateParameter();
 
 				p.ParameterName = column.ColumnName;
                 p.DbType = ToDbType(column.DataType);
+				p.SourceColumn = column.ColumnName;
 				cmd.Parameters.Add(p);
 			}
-			commandBuilder = commandBuilder.Remove(commandBuilder.Length - 1, 1);
+			commandBuilder = commandBuilder.Remove(commandBuilder.Length - 5, 5);
 
 			cmd.CommandText = commandBuilder.ToString();
 
