@@ -214,6 +214,10 @@ namespace Sollano.Framework.IO
 
     public void AddDefinedPath(string alias, string path)
     {
+      foreach (IFilesSource source in _sources)
+      {
+        source.AddDefinedPath(alias, path);
+      }
     }
 
     public bool FileExists(string path, bool recurse)
