@@ -125,9 +125,16 @@ namespace Sollano.Framework.IO {
                 throw new ArgumentNullException("resolvedName can't be null or empty.");
             }
 
-            // The zip is not put into an update here, so a caller has to open one around this
-            // call, as CreateFile does.
+            // CreateFile deletes inside its own update. Any other delete opens one, and the tree is
+            // built again without the entry.
+            if(_zip.IsUpdating) {
+                _zip.Delete(resolvedName);
+                return;
+            }
+            _zip.BeginUpdate();
             _zip.Delete(resolvedName);
+            _zip.CommitUpdate();
+            _root = VirtualDirectory.BuildTree(_zip);
         }
 
         /// <summary>
