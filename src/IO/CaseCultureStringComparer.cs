@@ -11,6 +11,10 @@ namespace Sollano.Framework.IO
   {
     private readonly StringComparer _comparer;
 
+    /// <summary>
+    /// Create a comparer
+    /// </summary>
+    /// <param name="caseSensitive">false to ignore case</param>
     public CaseCultureStringComparer(bool caseSensitive)
     {
       _comparer = StringComparer.Create(CultureInfo.CurrentCulture, !caseSensitive);

@@ -10,6 +10,9 @@ namespace Sollano.Framework.IO
   {
     private readonly string _folder;
 
+    /// <summary>
+    /// Create a read-only source over a folder
+    /// </summary>
     public HardDiskReaderSource(string name, string folder)
       : base(name)
     {

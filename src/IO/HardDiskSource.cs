@@ -10,6 +10,9 @@ namespace Sollano.Framework.IO
   {
     private readonly string _folder;
 
+    /// <summary>
+    /// Create a source over a folder
+    /// </summary>
     public HardDiskSource(string name, string folder)
       : base(name)
     {

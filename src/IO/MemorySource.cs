@@ -18,11 +18,17 @@ namespace Sollano.Framework.IO
     private readonly Dictionary<MemoryFileStream, string> _openFiles = new Dictionary<MemoryFileStream, string>();
     private VirtualDirectory _root = new VirtualDirectory("Root", null);
 
+    /// <summary>
+    /// Create an empty source
+    /// </summary>
     public MemorySource(string name)
       : base(name)
     {
     }
 
+    /// <summary>
+    /// How the files are compressed in memory.
+    /// </summary>
     public CompressionAlgorithm CompressionAlgorithm { get; set; }
 
     /// <summary>

@@ -10,6 +10,9 @@ namespace Sollano.Framework.Profiling
     {
         private readonly ProfilingSample _root;
 
+        /// <summary>
+        /// Create the data of the tree under root
+        /// </summary>
         public ProfilingData(ProfilingSample root)
         {
             _root = root;
