@@ -52,7 +52,8 @@ namespace Sollano.Framework.IO {
         /// </summary>
         public Stream GetSource() {
             // SharpZipLib reads the entry data from this stream during CommitUpdate, so it has to
-            // stay open until then. It reads from the current position, which writing left at the end.
+            // stay open until then. It reads from the current position, which writing left at the
+            // end.
             BaseStream.Position = 0;
             return BaseStream;
         }
