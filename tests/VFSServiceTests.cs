@@ -80,6 +80,10 @@ namespace Sollano.Framework.Tests
             Assert.Equal("la la", FrameworkFixture.Read(stream));
             Assert.False(vfs.TryGetFile("pictures", "theme.ogg", false, out stream));
             Assert.Equal(new string[] { "audio/theme.ogg" }, new List<string>(vfs.GetFiles("music", ".", true, "*.ogg")));
+            vfs.AddDefinedPath("shots", "screens/2026");
+            Write(vfs.GetWritableSource("Disk").CreateFile("screens/2026/s1.png"), "shot");
+            Assert.Equal(new string[] { "screens/2026/s1.png" }, new List<string>(vfs.GetFiles("shots", ".", false, "*.png")));
+            Assert.Equal(new string[] { "level.txt", "packed.txt" }, new List<string>(vfs.GetFiles(".", true, "*.txt")));
             Assert.True(vfs.GetWritableSource("Mem").DeleteFile("music", "theme.ogg", false));
             Assert.False(vfs.FileExists("audio/theme.ogg", false));
         }

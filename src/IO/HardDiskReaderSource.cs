@@ -50,7 +50,7 @@ namespace Sollano.Framework.IO
       {
         foreach (string file in Directory.GetFiles(directory, Path.GetFileName(fileName), SearchOption.AllDirectories))
         {
-          return file.Substring(folder.Length).TrimStart(Path.DirectorySeparatorChar);
+          return RelativeName(folder, file);
         }
       }
       return string.Empty;
@@ -68,10 +68,18 @@ namespace Sollano.Framework.IO
       {
         foreach (string file in Directory.GetFiles(directory, searchPattern, recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
         {
-          result.Add(file.Substring(folder.Length).TrimStart(Path.DirectorySeparatorChar));
+          result.Add(RelativeName(folder, file));
         }
       }
       return result;
+    }
+
+    /// <summary>
+    /// The file's name relative to the folder, without the "." parts of the path it was found by.
+    /// </summary>
+    private static string RelativeName(string folder, string file)
+    {
+      return Path.GetFullPath(file).Substring(Path.GetFullPath(folder).Length).TrimStart(Path.DirectorySeparatorChar);
     }
   }
 }
