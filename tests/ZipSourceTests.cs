@@ -69,5 +69,16 @@ namespace Sollano.Framework.Tests
             Assert.True(_source.DeleteFile("slot.txt", true));
             Assert.False(_source.FileExists("saves/slot.txt", false));
         }
+
+        [Fact]
+        public void DisposeClosesTheArchive()
+        {
+            _source.Dispose();
+
+            using (FileStream stream = new FileStream(_archive, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.True(stream.Length > 0);
+            }
+        }
     }
 }

@@ -187,5 +187,15 @@ namespace Sollano.Framework.IO {
             _zip = new ZipFile(fileName);
             _root = VirtualDirectory.BuildTree(_zip);
         }
+
+        /// <summary>
+        /// Closes the .zip file.
+        /// </summary>
+        /// <param name="disposing">True when called from Dispose.</param>
+        protected override void Dispose(bool disposing) {
+            if(disposing && _zip != null) {
+                _zip.Close();
+            }
+        }
     }
 }
