@@ -175,8 +175,7 @@ namespace Sollano.Framework.Core
                     LoadMethod.ToString();
                 }
 
-                // The stage list is read once per instance and then reused, even after
-                // ReloadConfiguration.
+                // The stage list is read once and then reused until ReloadConfiguration.
                 if (_stages == null)
                 {
                     // Stages are Plugins or PluginDirectories elements under Sollano/Core that
@@ -309,9 +308,11 @@ namespace Sollano.Framework.Core
 
         public void ReloadConfiguration()
         {
-            // Re-reads the file and its LoadFromFile documents. The stage list cached earlier is
-            // kept.
+            // Re-reads the file and its LoadFromFile documents; the load method and the stage list
+            // are read again from it.
             _xmlHandler.Reload(_xmlDataStoreName);
+            _pluginInfoInitialized = false;
+            _stages = null;
         }
 
         #endregion IConfigurationService members
