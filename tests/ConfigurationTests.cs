@@ -113,6 +113,23 @@ namespace Sollano.Framework.Tests
                 "<Configuration><Audio LoadFromFile='audio.xml'/></Configuration>")), false));
         }
 
+        [Fact]
+        public void AnAutoSavingStreamHandlerKeepsOneDocumentInTheStream()
+        {
+            byte[] data = Encoding.UTF8.GetBytes("<Configuration><Player Name='Bo' Lives='5'/></Configuration>");
+            MemoryStream stream = new MemoryStream();
+            stream.Write(data, 0, data.Length);
+            stream.Position = 0;
+            XmlHandler handler = new XmlHandler(stream, true);
+            handler.WriteValue("Player", "Lives", 4);
+            handler.WriteValue("Player", "Name", "Al");
+
+            stream.Position = 0;
+            XmlHandler reread = new XmlHandler(stream, false);
+            Assert.Equal("Al", reread.ReadValue("Player", "Name", ""));
+            Assert.Equal(4, reread.ReadValue("Player", "Lives", 0));
+        }
+
         [Theory]
         [InlineData("", PluginLoadMethod.DoNotLoadPlugins)]
         [InlineData("ByDirectories", PluginLoadMethod.StagedLoadingByDirectories)]
@@ -160,6 +177,21 @@ namespace Sollano.Framework.Tests
             Assert.Equal(2, configuration.NumberOfStages);
             Assert.Equal(new string[] { ".", "core" }, configuration.GetDirectoriesForStage(0));
             Assert.Equal(new string[] { "plugins" }, configuration.GetDirectoriesForStage(1));
+        }
+
+        [Fact]
+        public void ReloadConfigurationReadsTheStagesAgain()
+        {
+            XmlFileConfigurationService configuration = Open("<Sollano><Core Mode='ByDirectories'>"
+                + "<PluginDirectories Stage='001'><Directory>a</Directory></PluginDirectories></Core></Sollano>");
+            Assert.Equal(1, configuration.NumberOfStages);
+            FrameworkFixture.WriteConfiguration(_folder, "<Sollano><Core Mode='ByDirectories'>"
+                + "<PluginDirectories Stage='001'><Directory>a</Directory></PluginDirectories>"
+                + "<PluginDirectories Stage='002'><Directory>b</Directory></PluginDirectories></Core></Sollano>");
+
+            configuration.ReloadConfiguration();
+            Assert.Equal(2, configuration.NumberOfStages);
+            Assert.Equal(new string[] { "b" }, configuration.GetDirectoriesForStage(1));
         }
     }
 }

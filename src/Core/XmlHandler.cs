@@ -142,6 +142,8 @@ namespace Sollano.Framework.Core
             // Writes to whichever target the last Reload or SaveAs chose.
             if (_usingStreams)
             {
+                // The document replaces what the stream held, the one loaded included.
+                _xmlDataStoreStream.SetLength(0);
                 SaveAs(_xmlDataStoreStream);
             }
             else
@@ -160,8 +162,8 @@ namespace Sollano.Framework.Core
         public void SaveAs(Stream xmlDataStoreStream)
         {
             // Switching to stream mode forgets the file name, so later Save calls write to this
-            // stream. The document is written at the stream's current position, and the stream is
-            // not rewound here.
+            // stream. The document is written at the stream's current position; Save empties the
+            // stream first.
             _xmlDataStoreName = "";
             _xmlDataStoreStream = xmlDataStoreStream;
 
