@@ -13,7 +13,7 @@ namespace Sollano.Framework.Example
     {
         public static int Main(string[] args)
         {
-            string text = args.Length > 0 ? string.Join(" ", args) : "Hello from the Sollano framework";
+            string text = args.Length > 0 ? string.Join(" ", args) : "Hello from the framework";
             if (!IceFX.Initialize(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.xml")))
             {
                 Console.WriteLine("The plugins did not start.");

@@ -10,7 +10,7 @@ namespace Sollano.Framework.Tests
         [Fact]
         public void MethodInvokesWithArgumentsAndReturnsTheResult()
         {
-            Method<string, int> indexOf = new Method<string, int>("sollano", typeof(string).GetMethod("IndexOf", new[] { typeof(string) }));
+            Method<string, int> indexOf = new Method<string, int>("hello", typeof(string).GetMethod("IndexOf", new[] { typeof(string) }));
 
             Assert.Equal(2, indexOf.Invoke("ll"));
             Assert.Equal(-1, indexOf.Invoke("x"));
