@@ -13,6 +13,7 @@ namespace Sollano.Framework.Tests
             + "<action name='Quit' actionType='app' key='Alt+F4'/>"
             + "<action name='Grow' actionType='select' key='Shift+Up'/>"
             + "<action name='Help' actionType='app' key='F1'/>"
+            + "<action name='Redo' actionType='edit' key='Ctrl+Shift+Z'/>"
             + "</actionGroup></KeyActions></ShortKeys>"));
 
         [Fact]
@@ -27,6 +28,8 @@ namespace Sollano.Framework.Tests
             Assert.Equal("Quit", ActionKeysManager.GetKeyAction(new KeyEventArgs(Keys.Alt | Keys.F4), "editor").ActionName);
             Assert.Equal("Grow", ActionKeysManager.GetKeyAction(new KeyEventArgs(Keys.Shift | Keys.Up), "Editor").ActionName);
             Assert.Equal("Help", ActionKeysManager.GetKeyAction(new KeyEventArgs(Keys.F1), "Editor").ActionName);
+            Assert.Equal("Redo", ActionKeysManager.GetKeyAction(new KeyEventArgs(Keys.Control | Keys.Shift | Keys.Z), "Editor").ActionName);
+            Assert.Null(ActionKeysManager.GetKeyAction(new KeyEventArgs(Keys.S), "Editor"));
             Assert.Null(ActionKeysManager.GetKeyAction(new KeyEventArgs(Keys.Alt | Keys.F1), "Editor"));
             Assert.Null(ActionKeysManager.GetKeyAction(new KeyEventArgs(Keys.F1), "Viewer"));
         }
@@ -36,7 +39,7 @@ namespace Sollano.Framework.Tests
         {
             ActionKeysManager.ReloadActionKeys(_configuration);
 
-            Assert.Equal(4, ActionKeysManager.GetActionKeys("Editor").Count);
+            Assert.Equal(5, ActionKeysManager.GetActionKeys("Editor").Count);
             Assert.True(ActionKeysManager.ContainsKey("F1"));
             Assert.True(ActionKeysManager.ContainsKey("S"));
             Assert.False(ActionKeysManager.ContainsKey("F2"));

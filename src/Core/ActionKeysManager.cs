@@ -35,20 +35,22 @@ namespace Sollano.Framework.Core
             get { return _key; }
             set
             {
-                // Only the first matching modifier is recorded, in the order ctrl, shift, alt. For
-                // "Ctrl+Shift+S" the key becomes "shifts" and ShiftPressed stays false.
+                // Each modifier is recorded: the text left after one is set again as the key, so
+                // "Ctrl+Shift+S" sets CtrlPressed and ShiftPressed and the key becomes "s".
                 if (value.ToLower(new CultureInfo("en-us", false)).Contains("ctrl") && value.ToLower().Contains("+"))
                 {
                     _ctrlPressed = true;
                     // The stored key is lower-cased with the modifier text and every '+' removed.
                     // For example "Ctrl+F5" becomes "f5".
                     _key = value.ToLower(new CultureInfo("en-us", false)).Replace("ctrl", "");
+                    Key = _key;
                     _key = _key.ToLower(new CultureInfo("en-us", false)).Replace("+", "");
                 }
                 else if (value.ToLower(new CultureInfo("en-us", false)).Contains("shift") && value.ToLower(new CultureInfo("en-us", false)).Contains("+"))
                 {
                     _shiftPressed = true;
                     _key = value.ToLower(new CultureInfo("en-us", false)).Replace("shift", "");
+                    Key = _key;
                     _key = _key.ToLower(new CultureInfo("en-us", false)).Replace("+", "");
                 }
                 else if (value.ToLower(new CultureInfo("en-us", false)).Contains("alt") && value.ToLower(new CultureInfo("en-us", false)).Contains("+"))
@@ -96,10 +98,10 @@ namespace Sollano.Framework.Core
                     key.Parm2 = configuration.ReadValue<string>(actionPath, "parm2", "");
                     key.ID = configuration.ReadValue<int>(actionPath, "id", 0);
                     // A comma-separated group name registers the same ActionKey instance under
-                    // each group; no trimming is done, so "a, b" yields the group " b".
+                    // each group; names are trimmed, so "a, b" yields the group "b".
                     foreach (string group in actionGroup.Split(','))
                     {
-                        AddActionKey(group.ToLower(new CultureInfo("en-us", false)), key);
+                        AddActionKey(group.Trim().ToLower(new CultureInfo("en-us", false)), key);
                     }
                     // Records the key after modifier stripping, so ContainsKey cannot tell
                     // "Ctrl+F5" from a plain "F5".
@@ -161,6 +163,7 @@ namespace Sollano.Framework.Core
                         key.Parm1 = keyActionXML.Attributes["parm1"].Value;
                         key.Parm2 = keyActionXML.Attributes["parm2"].Value;
                         addKeyGroup.Add(key);
+                        _usedKeys.Add(key.Key);
                     }
                     string actionGroupName = groupNode.Attributes["name"].Value.ToLower(new CultureInfo("en-us", false));
                     // Dictionary.Add throws if the group already exists, so this overload cannot
@@ -197,9 +200,8 @@ namespace Sollano.Framework.Core
                     {
                         return action;
                     }
-                    // A key with no modifiers pressed matches any action with the same key, even
-                    // one defined with a modifier.
-                    if (!key.Alt && !key.Control && !key.Shift && action.Key.ToLower(new CultureInfo("en-us", false)) == key.KeyCode.ToString().ToLower(new CultureInfo("en-us", false)))
+                    // A key with no modifiers pressed matches only an action defined without one.
+                    if (!key.Alt && !key.Control && !key.Shift && !action.AltPressed && !action.CtrlPressed && !action.ShiftPressed && action.Key.ToLower(new CultureInfo("en-us", false)) == key.KeyCode.ToString().ToLower(new CultureInfo("en-us", false)))
                     {
                         return action;
                     }
