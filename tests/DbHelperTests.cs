@@ -96,6 +96,15 @@ namespace Sollano.Framework.Tests
             Assert.Equal(4L, Count());
             Assert.Equal("date", DbHelper.ExecuteScalar("SELECT Name FROM Item WHERE Id = 1", CommandType.Text));
             Assert.Equal(1.25, Convert.ToDouble(DbHelper.ExecuteScalar("SELECT Price FROM Item WHERE Id = 5", CommandType.Text)));
+
+            DbHelper.ExecuteNonQuery("CREATE TABLE Icon (Id INTEGER, Data BLOB)", CommandType.Text);
+            DbHelper.ExecuteNonQuery("INSERT INTO Icon (Id, Data) VALUES (?, ?)", CommandType.Text, 1, new byte[] { 1 });
+            DataTable icons = DbHelper.LoadDataFromQuery("SELECT Id, Data FROM Icon", null);
+            icons.TableName = "Icon";
+            row = icons.NewRow();
+            row.ItemArray = new object[] { 2L, new byte[] { 7, 8 } };
+            DbHelper.InsertRecord(DbHelper.CreateInsertCommand(null, icons), row);
+            Assert.Equal(new byte[] { 7, 8 }, DbHelper.ExecuteScalar("SELECT Data FROM Icon WHERE Id = 2", CommandType.Text));
         }
 
         [Fact]
@@ -110,6 +119,11 @@ namespace Sollano.Framework.Tests
             Assert.Equal(2L, Count());
             Assert.Null(DbHelper.ExecuteScalar("SELECT Name FROM Item WHERE Id = 1", CommandType.Text));
             Assert.Equal("kiwi", DbHelper.ExecuteScalar("SELECT Name FROM Item WHERE Id = 3", CommandType.Text));
+
+            DbHelper.ExecuteNonQuery("CREATE UNIQUE INDEX ItemName ON Item (Name)", CommandType.Text);
+            table = LoadItems();
+            table.Rows.Add(4L, "kiwi", 1.0);
+            Assert.ThrowsAny<DbException>(() => DbHelper.UpdateDataTable(table));
         }
 
         [Fact]
@@ -143,6 +157,13 @@ namespace Sollano.Framework.Tests
             Assert.Throws<InvalidOperationException>(() => DbHelper.RollbackTransaction("other"));
             DbHelper.RollbackTransaction("undone");
             Assert.Null(DbHelper.CurrentTransaction);
+            Assert.Equal(2L, Count());
+
+            DbHelper.BeginTransaction("outer");
+            DbHelper.BeginTransaction("inner");
+            DbHelper.ExecuteNonQuery("DELETE FROM Item", CommandType.Text);
+            DbHelper.CommitTransaction("inner");
+            DbHelper.RollbackTransaction("outer");
             Assert.Equal(2L, Count());
         }
 

@@ -173,7 +173,7 @@ namespace Sollano.Framework.Core
                 catch (InvalidOperationException ex)
                 {
                     LogManager.Exception(LogLevel.Warning, ex);
-                    LogManager.Log(LogLevel.Warning, "db already open");
+                    throw;
                 }
                 catch (Exception ex)
                 {
@@ -250,6 +250,7 @@ namespace Sollano.Framework.Core
             catch (DbException ex)
             {
                 LogManager.Exception(ex);
+                throw;
             }
 		}
 
@@ -413,6 +414,9 @@ namespace Sollano.Framework.Core
                 dbTypes.Add(typeof(DateTime), DbType.DateTime);
                 dbTypes.Add(typeof(char), DbType.AnsiStringFixedLength);
                 dbTypes.Add(typeof(string), DbType.String);
+                dbTypes.Add(typeof(byte), DbType.Byte);
+                dbTypes.Add(typeof(Guid), DbType.Guid);
+                dbTypes.Add(typeof(byte[]), DbType.Binary);
             }
 
             return dbTypes[type];
@@ -764,6 +768,11 @@ namespace Sollano.Framework.Core
                     {
                         transaction = oleTransaction.Begin();
                     }
+                    else
+                    {
+                        // Other providers do not nest: the inner name shares the current transaction.
+                        transaction = CurrentTransaction;
+                    }
                 }
                 else
                 {
@@ -799,7 +808,8 @@ namespace Sollano.Framework.Core
                         try
                         {
                             LogManager.Verbose(string.Format("Rolling back transaction '{0}'.", namedTransaction.Name));
-                            namedTransaction.Transaction.Rollback();
+                            if (namedTransaction.Transaction != CurrentTransaction)
+                                namedTransaction.Transaction.Rollback();
                         }
                         catch (Exception ex)
                         {
@@ -842,7 +852,8 @@ namespace Sollano.Framework.Core
                 try
                 {
                     LogManager.Verbose(string.Format("Committing transaction '{0}'.", namedTransaction.Name));
-                    namedTransaction.Transaction.Commit();
+                    if (namedTransaction.Transaction != CurrentTransaction)
+                        namedTransaction.Transaction.Commit();
                 }
                 catch (Exception ex)
                 {
