@@ -45,6 +45,22 @@ namespace Sollano.Framework.Tests
             Assert.Equal(typeof(GreeterPlugin).FullName, plugins.Plugins[0].FullyQualifiedTypeName);
             Assert.Equal(typeof(GreeterUserPlugin).FullName, plugins.Plugins[1].FullyQualifiedTypeName);
             Assert.Empty(plugins.ServiceDependencies);
+
+            plugins = Collect(typeof(VFSServicePlugin), typeof(GreeterUserPlugin), typeof(FileGreeterPlugin));
+            Assert.Equal(new string[] { typeof(VFSServicePlugin).FullName, typeof(FileGreeterPlugin).FullName, typeof(GreeterUserPlugin).FullName },
+                Array.ConvertAll(plugins.Plugins, p => p.FullyQualifiedTypeName));
+        }
+
+        [Fact]
+        public void TypesAndAssembliesAreResolvedFromTheReferences()
+        {
+            PluginService service = new PluginService(_provider);
+            service.ReferenceAssembly(typeof(VFSServicePlugin).Assembly.GetName());
+            service.ReferenceAssembly(typeof(GreeterPlugin).Assembly.GetName());
+
+            Assert.Equal(typeof(GreeterPlugin), service.GetType(typeof(GreeterPlugin).FullName, true));
+            Assert.Throws<TypeLoadException>(() => service.GetType("Sollano.Framework.Tests.Missing", true));
+            Assert.Same(typeof(System.Xml.XmlDocument).Assembly, service.GetAssembly(typeof(System.Xml.XmlDocument).Assembly.GetName()));
         }
 
         [Fact]

@@ -38,4 +38,10 @@ namespace Sollano.Framework.Tests
     public class OrphanPlugin : PluginBase
     {
     }
+
+    [ExposedService(typeof(IGreeter))]
+    [ServiceDependency(typeof(Sollano.Framework.IO.IVFSService))]
+    public class FileGreeterPlugin : PluginBase
+    {
+    }
 }

@@ -173,6 +173,25 @@ namespace Sollano.Framework.Core {
                     // If nothing was found, pos stays -1 and the plugin is inserted at the start.
                     _pluginInformations.Insert(pos + 1, plugin);
                 }
+
+                // Plugins placed earlier that need a service of this plugin, or of a plugin moved
+                // here, go right behind it, keeping their order.
+                List<TypeInformation> movedServices = new List<TypeInformation>(plgExpServices);
+                int at = _pluginInformations.IndexOf(plugin);
+                int end = at + 1;
+                for(int m = 0; m < at; ) {
+                    PluginInformation earlier = _pluginInformations[m];
+                    if(new List<TypeInformation>(earlier.ServiceDependencies).Exists(movedServices.Contains)) {
+                        _pluginInformations.RemoveAt(m);
+                        at--;
+                        end--;
+                        _pluginInformations.Insert(end++, earlier);
+                        movedServices.AddRange(earlier.ExposedServices);
+                    }
+                    else {
+                        m++;
+                    }
+                }
             }
         }
         #endregion

@@ -93,13 +93,17 @@ namespace Sollano.Framework.Core
             // Descriptions are read in a throwaway AppDomain. Assemblies it loads for inspection
             // leave with the domain when it is unloaded, instead of staying in the host domain.
             AppDomain reflectOnlyDomain = AppDomain.CreateDomain("AssemblyQuery Loader");
-            AssemblyQuery sal = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core",
-                                                                          "Sollano.Framework.Core.AssemblyQuery") as AssemblyQuery;
+            try
+            {
+                AssemblyQuery sal = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core",
+                                                                              "Sollano.Framework.Core.AssemblyQuery") as AssemblyQuery;
 
-            PluginInformation pi = sal.GetPluginInformation(assembly, type);
-            AppDomain.Unload(reflectOnlyDomain);
-
-            return pi;
+                return sal.GetPluginInformation(assembly, type);
+            }
+            finally
+            {
+                AppDomain.Unload(reflectOnlyDomain);
+            }
         }
         public PluginInformationCollection LoadPluginInformations(AssemblyName assembly)
         {
@@ -108,11 +112,18 @@ namespace Sollano.Framework.Core
                 throw new ObjectDisposedException("PluginService");
             }
             AppDomain reflectOnlyDomain = AppDomain.CreateDomain("AssemblyQuery Loader");
-            AssemblyQuery sal = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core", 
-                "Sollano.Framework.Core.AssemblyQuery") as AssemblyQuery;
+            List<PluginInformation> pis;
+            try
+            {
+                AssemblyQuery sal = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core", 
+                    "Sollano.Framework.Core.AssemblyQuery") as AssemblyQuery;
 
-            List<PluginInformation> pis = sal.GetPluginInformations(assembly);
-            AppDomain.Unload(reflectOnlyDomain);
+                pis = sal.GetPluginInformations(assembly);
+            }
+            finally
+            {
+                AppDomain.Unload(reflectOnlyDomain);
+            }
             PluginInformationCollection collection = new PluginInformationCollection();
             // The cast selects the Add overload that takes a whole collection.
             collection.Add((ICollection<PluginInformation>)pis);
@@ -363,7 +374,7 @@ namespace Sollano.Framework.Core
                 {
                     if (asmName.FullName == name.FullName)
                     {
-                        Assembly pluginAsm = Assembly.LoadFrom(asmName.CodeBase);
+                        Assembly pluginAsm = Assembly.Load(asmName);
                         if (pluginAsm != null)
                         {
                             return pluginAsm;
@@ -414,14 +425,18 @@ namespace Sollano.Framework.Core
                         continue;
 
 
-                    // With throwOnError, the first referenced assembly lacking the type throws,
-                    // which ends the search.
-                    retType = open.GetType(name, throwOnError, ignoreCase);
+                    // Each referenced assembly is searched without throwing; throwOnError applies
+                    // once all of them lack the type.
+                    retType = open.GetType(name, false, ignoreCase);
                     if (retType != null)
                     {
                         break;
                     }
                 }
+            }
+            if (retType == null && throwOnError)
+            {
+                throw new TypeLoadException(string.Format("Type '{0}' was not found in the referenced assemblies.", name));
             }
             CacheType(retType);
             return retType;
