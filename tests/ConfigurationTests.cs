@@ -101,6 +101,11 @@ namespace Sollano.Framework.Tests
             Assert.Equal(0, configuration.ReadValue("Graphics/Resolution", "Value", 0));
             configuration.ReloadConfiguration();
             Assert.Equal(800, configuration.ReadValue("Graphics/Resolution", "Value", 0));
+
+            configuration.WriteValue("Graphics/Depth", "Value", 32);
+            configuration.WriteValue("Graphics/Resolution", "Height", 600);
+            Assert.Equal(32, configuration.ReadValue("Graphics/Depth", "Value", 0));
+            Assert.Equal(600, configuration.ReadValue("Graphics/Resolution", "Height", 0));
         }
 
         [Fact]

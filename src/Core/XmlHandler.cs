@@ -346,7 +346,7 @@ namespace Sollano.Framework.Core
                 XmlNode valueElement = FindSetting(xPath, true);
                 // Appending an attribute with the same name replaces the old one, so ObjectType
                 // always names the type last written. ReadClass does not check it.
-                valueElement.Attributes.Append(_xmlDataStore.CreateAttribute("ObjectType")).InnerText = type.ToString();
+                valueElement.Attributes.Append(valueElement.OwnerDocument.CreateAttribute("ObjectType")).InnerText = type.ToString();
 
                 // Replaces every child of the setting node, so settings nested below this path are
                 // lost.
@@ -396,7 +396,7 @@ namespace Sollano.Framework.Core
                     if (valueAttributeName == "Default")
                         parentNode.InnerText = value.ToString(CultureInfo.InvariantCulture);
                     else
-                        xmlAttr = _xmlDataStore.CreateAttribute(valueAttributeName);
+                        xmlAttr = parentNode.OwnerDocument.CreateAttribute(valueAttributeName);
                 }
                 if (xmlAttr != null)
                     parentNode.Attributes.Append(xmlAttr).Value = value.ToString(CultureInfo.InvariantCulture);
@@ -429,7 +429,7 @@ namespace Sollano.Framework.Core
                 }
                 foreach (T value in values)
                 {
-                    parentNode.AppendChild(_xmlDataStore.CreateElement(valueElementName)).InnerText = value.ToString(CultureInfo.InvariantCulture);
+                    parentNode.AppendChild(parentNode.OwnerDocument.CreateElement(valueElementName)).InnerText = value.ToString(CultureInfo.InvariantCulture);
                 }
 
                 if (_saveAutomatically)
@@ -840,14 +840,14 @@ namespace Sollano.Framework.Core
                                 subKeyValue = subKeyValue.Substring(1, subKeyValue.Length - 2);
                             }
 
-                            node = currentNodes.AppendChild(_xmlDataStore.CreateElement(nodeName));
+                            node = currentNodes.AppendChild(currentNodes.OwnerDocument.CreateElement(nodeName));
                             // The key attribute is written so that the same predicate matches this
                             // new element on the next lookup.
-                            node.Attributes.Append(_xmlDataStore.CreateAttribute(subKeyName)).Value = subKeyValue;
+                            node.Attributes.Append(node.OwnerDocument.CreateAttribute(subKeyName)).Value = subKeyValue;
                         }
                         else
                         {
-                            node = currentNodes.AppendChild(_xmlDataStore.CreateElement(nodeName));
+                            node = currentNodes.AppendChild(currentNodes.OwnerDocument.CreateElement(nodeName));
                         }
                     }
                     else
