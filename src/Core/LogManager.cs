@@ -243,7 +243,9 @@ namespace Sollano.Framework.Core {
         /// </summary>
         /// <param name="listener">The new log listener.</param>
         public static void AddListener(ILogListener listener) {
-            _logListeners.Add(listener);
+            lock(_logListeners) {
+                _logListeners.Add(listener);
+            }
         }
 
         /// <summary>
@@ -251,20 +253,24 @@ namespace Sollano.Framework.Core {
         /// </summary>
         /// <param name="listener">The log listener to remove.</param>
         public static void RemoveListener(ILogListener listener) {
-            _logListeners.Remove(listener);
+            lock(_logListeners) {
+                _logListeners.Remove(listener);
+            }
         }
 
         /// <summary>
         /// Realy do log a message.
         /// </summary>
         private static void InternalLog(LogLevel logLevel, string message, string category, string source) {
-            // The list is not locked, so adding or removing a listener while a log is being
-            // written from another thread can throw during enumeration.
-            foreach(ILogListener listener in _logListeners) {
-                // A listener gets only entries at or above its own threshold, so the LogLevel
-                // order defines the severity order.
-                if(logLevel >= listener.LogLevel) {
-                    listener.Log(logLevel, message, category, source);
+            // The list is locked, so a listener added or removed from another thread waits until
+            // the entry is written.
+            lock(_logListeners) {
+                foreach(ILogListener listener in _logListeners) {
+                    // A listener gets only entries at or above its own threshold, so the LogLevel
+                    // order defines the severity order.
+                    if(logLevel >= listener.LogLevel) {
+                        listener.Log(logLevel, message, category, source);
+                    }
                 }
             }
         }
@@ -302,6 +308,7 @@ namespace Sollano.Framework.Core {
                     sb.AppendLine(string.Format("File not found {0} , module name {1}", module.FileName, module.ModuleName));
                 }
             }
+            process.Dispose();
 
             sb.AppendLine("----------------------------------------------------------------------------");
 
