@@ -178,14 +178,14 @@ namespace Sollano.Framework.Core {
                 // here, go right behind it, keeping their order.
                 List<TypeInformation> movedServices = new List<TypeInformation>(plgExpServices);
                 int at = _pluginInformations.IndexOf(plugin);
+                // end stays the first index behind the plugin and the ones moved so far.
                 int end = at + 1;
                 for(int m = 0; m < at; ) {
                     PluginInformation earlier = _pluginInformations[m];
                     if(new List<TypeInformation>(earlier.ServiceDependencies).Exists(movedServices.Contains)) {
                         _pluginInformations.RemoveAt(m);
                         at--;
-                        end--;
-                        _pluginInformations.Insert(end++, earlier);
+                        _pluginInformations.Insert(end - 1, earlier);
                         movedServices.AddRange(earlier.ExposedServices);
                     }
                     else {
