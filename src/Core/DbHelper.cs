@@ -232,12 +232,12 @@ namespace Sollano.Framework.Core
             try
             {
                 DbDataAdapter adp = _factory.CreateDataAdapter();
-                DbCommandBuilder insertCmd = _factory.CreateCommandBuilder();
+                DbCommandBuilder commandBuilder = _factory.CreateCommandBuilder();
 
-		        insertCmd.DataAdapter = adp;
+		        commandBuilder.DataAdapter = adp;
 
 		        adp.SelectCommand = EncodeSelectCommand(table);
-                adp.InsertCommand = insertCmd.GetInsertCommand();
+                adp.InsertCommand = commandBuilder.GetInsertCommand();
                 adp.DeleteCommand = EncodeDeleteCommand(table);
 		
 				if (!IsOpen())
@@ -916,7 +916,7 @@ namespace Sollano.Framework.Core
             // WHERE clause.
             if (whereFields.Count > 0)
             {
-                fieldsBuilder.AppendFormat(" WHERE ", tableName);
+                fieldsBuilder.Append(" WHERE ");
             }
 
             firstParam = true;
@@ -1283,11 +1283,11 @@ namespace Sollano.Framework.Core
 		/// <summary>
 		/// Returns an instance of DbDataAdapter.
 		/// </summary>
-		public static DataAdapter CreateDataAdapter(DataTable tableName)
+		public static DataAdapter CreateDataAdapter(DataTable table)
 		{
 			if (_factory != null && IsOpen())
 			{
-				DbCommand command = EncodeSelectCommand(tableName);
+				DbCommand command = EncodeSelectCommand(table);
 				
 				DbDataAdapter adapter = _factory.CreateDataAdapter(); 
 				adapter.SelectCommand = command;
