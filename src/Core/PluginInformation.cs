@@ -101,13 +101,13 @@ namespace Sollano.Framework.Core {
 
                 // Inherited attributes are included, so a subclass also exposes the dependencies
                 // and services declared on its base classes.
-                object[] sds = type.GetCustomAttributes(typeof(ServiceDependencyAttribute), true);
-                foreach(ServiceDependencyAttribute serviceDependency in sds) {
+                object[] dependencyAttributes = type.GetCustomAttributes(typeof(ServiceDependencyAttribute), true);
+                foreach(ServiceDependencyAttribute serviceDependency in dependencyAttributes) {
                     _serviceDependencies.Add(new TypeInformation(serviceDependency.ServiceType));
                 }
 
-                object[] escas = type.GetCustomAttributes(typeof(ExposedServiceAttribute), true);
-                foreach(ExposedServiceAttribute exposedService in escas) {
+                object[] exposedAttributes = type.GetCustomAttributes(typeof(ExposedServiceAttribute), true);
+                foreach(ExposedServiceAttribute exposedService in exposedAttributes) {
                     _exposedServices.Add(new TypeInformation(exposedService.ServiceType));
                 }
             }

@@ -95,10 +95,10 @@ namespace Sollano.Framework.Core
             AppDomain reflectOnlyDomain = AppDomain.CreateDomain("AssemblyQuery Loader");
             try
             {
-                AssemblyQuery sal = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core",
-                                                                              "Sollano.Framework.Core.AssemblyQuery") as AssemblyQuery;
+                AssemblyQuery assemblyQuery = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core",
+                                                                                        "Sollano.Framework.Core.AssemblyQuery") as AssemblyQuery;
 
-                return sal.GetPluginInformation(assembly, type);
+                return assemblyQuery.GetPluginInformation(assembly, type);
             }
             finally
             {
@@ -115,10 +115,10 @@ namespace Sollano.Framework.Core
             List<PluginInformation> pis;
             try
             {
-                AssemblyQuery sal = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core", 
+                AssemblyQuery assemblyQuery = reflectOnlyDomain.CreateInstanceAndUnwrap("Sollano.Framework.Core", 
                     "Sollano.Framework.Core.AssemblyQuery") as AssemblyQuery;
 
-                pis = sal.GetPluginInformations(assembly);
+                pis = assemblyQuery.GetPluginInformations(assembly);
             }
             finally
             {
