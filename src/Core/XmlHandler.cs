@@ -771,13 +771,13 @@ namespace Sollano.Framework.Core
                 _xmlDataStore.DocumentElement.Attributes.Append(xmlAttrVer);
             }
 
-            XmlNode currentNodes = _xmlDataStore.DocumentElement;
+            XmlNode currentNode = _xmlDataStore.DocumentElement;
 
             // An empty path means the root element itself. The writers turn null into "" before
             // calling.
             if (arrPath.Length == 1 && String.IsNullOrEmpty(arrPath[0]))
             {
-                return currentNodes;
+                return currentNode;
             }
             for (int i = 0; i < arrPath.Length; i++)
             {
@@ -785,18 +785,18 @@ namespace Sollano.Framework.Core
                 string subKeyName = "KeyName";
                 string subKeyValue = "";
 
-                bool aliasedNode = nodeName.Contains("[") && nodeName.Contains("]");
-                XmlDocument outerNodes;
+                bool keyedNode = nodeName.Contains("[") && nodeName.Contains("]");
+                XmlDocument externalDocument;
                 // Only a plain first segment can switch the lookup into an aliased external
                 // document. Bracketed segments never do.
-                if (i == 0 && !aliasedNode && _xmlExternalStoreHash.TryGetValue(nodeName, out outerNodes))
+                if (i == 0 && !keyedNode && _xmlExternalStoreHash.TryGetValue(nodeName, out externalDocument))
                 {
-                    currentNodes = outerNodes.DocumentElement;
+                    currentNode = externalDocument.DocumentElement;
                 }
 
                 // Each segment is evaluated as XPath relative to the current node, so a segment
                 // may carry a predicate such as Plugins[@Stage='001'].
-                XmlNode node = currentNodes.SelectSingleNode(nodeName);
+                XmlNode node = currentNode.SelectSingleNode(nodeName);
 
 
                 //instance a new one if not found and create is passed and out
@@ -808,7 +808,7 @@ namespace Sollano.Framework.Core
 
                         //verify if we are using something like AppSetting[Default='asdf']
                         //because we must instantiate that as well
-                        if (aliasedNode)
+                        if (keyedNode)
                         {
                             int indexOfOpenBrace = nodeName.IndexOf('[');
                             // Assumes ']' is the last character. "Plugins[@Stage='001']" gives the
@@ -840,14 +840,14 @@ namespace Sollano.Framework.Core
                                 subKeyValue = subKeyValue.Substring(1, subKeyValue.Length - 2);
                             }
 
-                            node = currentNodes.AppendChild(currentNodes.OwnerDocument.CreateElement(nodeName));
+                            node = currentNode.AppendChild(currentNode.OwnerDocument.CreateElement(nodeName));
                             // The key attribute is written so that the same predicate matches this
                             // new element on the next lookup.
                             node.Attributes.Append(node.OwnerDocument.CreateAttribute(subKeyName)).Value = subKeyValue;
                         }
                         else
                         {
-                            node = currentNodes.AppendChild(currentNodes.OwnerDocument.CreateElement(nodeName));
+                            node = currentNode.AppendChild(currentNode.OwnerDocument.CreateElement(nodeName));
                         }
                     }
                     else
@@ -856,9 +856,9 @@ namespace Sollano.Framework.Core
                     }
                 }
 
-                currentNodes = node;
+                currentNode = node;
             }
-            return currentNodes;
+            return currentNode;
         }
 
         #endregion Private methods
