@@ -140,8 +140,7 @@ namespace Sollano.Framework.Profiling
                 (UInt64)_counter.ElapsedTicks);
 
             // Raw ticks, truncated to Int32.
-            int frameTime = (Int32)_current.TotalTime;
-            return frameTime;
+            return (Int32)_current.TotalTime;
         }
 
         internal static UInt64 CalcTime(UInt64 count)
@@ -156,7 +155,7 @@ namespace Sollano.Framework.Profiling
         /// </summary>
         internal static UInt64 CalcTime(UInt64 count, Int32 granularity)
         {
-            return (((UInt64)count * (UInt64)granularity) /
+            return ((count * (UInt64)granularity) /
                 (UInt64)Stopwatch.Frequency);
 
         }

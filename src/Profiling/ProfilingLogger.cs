@@ -20,8 +20,7 @@ namespace Sollano.Framework.Profiling
         public void Write(string fileName)
         {
             StreamWriter sw = new StreamWriter(fileName);
-            String str = data.CreateString(false);
-            sw.Write(str);
+            sw.Write(data.CreateString(false));
             sw.Close();
         }
     }
